@@ -1,0 +1,73 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace XUL
+{
+    /// <summary>
+    /// This thing describes a delegate that has to handle the widgets states between frame 
+    /// </summary>
+    /// <param name="ViewTag">name of view handle</param>
+    /// <param name="Widget">widget which created this view handler</param>
+    /// <param name="X">X dimension</param>
+    /// <param name="Y">Y dimension</param>
+    /// <param name="Width">width dimension</param>
+    /// <param name="Height">height dimension</param>
+    public delegate void XULView(string ViewTag, XULWidget Widget, int X, int Y, int Width, int Height);
+
+    /// <summary>
+    /// this is the type of a delegate than handles the events that client code injects into the library
+    /// </summary>
+    public delegate void XULEvent(int EventID, string Data);
+
+    /// <summary>
+    /// This object draws XUL widgets on the screen, maintains all heap data needed by XUL and draws all the boxes under
+    /// the focus of the Renderer.
+    /// </summary>
+    public class BoxRenderer
+    {
+        public Texture2D SingleColor;
+        public SpriteFont Font;
+        public SpriteBatch SpriteBatch;
+        public Vector2 CurrentWindowPosition;
+        public float FontHeight = 56f;
+        public Rectangle Rectangle;
+        public GraphicsDevice GraphicsDevice;
+
+        public BoxRenderer(GraphicsDevice GraphicsDevice)
+        {
+            this.GraphicsDevice = GraphicsDevice;
+            SpriteBatch = new SpriteBatch(GraphicsDevice);
+
+            // A single white pixel, tinted when drawn to get a solid color box.
+            int width = 1;
+            int height = 1;
+            SingleColor = new Texture2D(GraphicsDevice, width, height, false, SurfaceFormat.Color);
+                 
+            Color[] _tmp = new Color[width * height];
+            _tmp[0] = new Color(255, 255, 255, 255);
+            SingleColor.SetData(_tmp);
+        }
+
+        public void ClearScreen(Color Color)
+        {
+            GraphicsDevice.Clear(Color);
+        }
+
+        public void LoadContent(ContentManager Content)
+        {
+            Font = Content.Load<SpriteFont>("XUL//Font1");
+            FontHeight = Font.MeasureString("_").Y * 0.86f;
+        }
+
+        public void Begin()
+        {
+            SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
+        }
+
+        public void End()
+        {
+            SpriteBatch.End();
+        }
+    }        
+}
