@@ -5,22 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 namespace XUL
 {
     /// <summary>
-    /// This thing describes a delegate that has to handle the widgets states between frame 
-    /// </summary>
-    /// <param name="ViewTag">name of view handle</param>
-    /// <param name="Widget">widget which created this view handler</param>
-    /// <param name="X">X dimension</param>
-    /// <param name="Y">Y dimension</param>
-    /// <param name="Width">width dimension</param>
-    /// <param name="Height">height dimension</param>
-    public delegate void XULView(string ViewTag, XULWidget Widget, int X, int Y, int Width, int Height);
-
-    /// <summary>
-    /// this is the type of a delegate than handles the events that client code injects into the library
-    /// </summary>
-    public delegate void XULEvent(int EventID, string Data);
-
-    /// <summary>
     /// This object draws XUL widgets on the screen, maintains all heap data needed by XUL and draws all the boxes under
     /// the focus of the Renderer.
     /// </summary>
