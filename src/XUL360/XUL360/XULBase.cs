@@ -199,14 +199,22 @@ namespace XUL
         public XULWidget LoadFromXML(string FileName)
         {
             Base.XMLError = "";
-                
-            XmlReader xmlReader = XmlReader.Create(FileName);
-            XULWidget Ret = Base.LoadFromXML(this, xmlReader);
-            LoadContent();
-            LoadChildrenContent();
-            Base.AlignAll(this);
+            try
+            {
+                XmlReader xmlReader = XmlReader.Create(FileName);
+                XULWidget Ret = Base.LoadFromXML(this, xmlReader);
+                LoadContent();
+                LoadChildrenContent();
+                Base.AlignAll(this);
 
-            return Ret;
+                return Ret;
+            }
+            catch (Exception e)
+            {
+                // the game goes on and draws the error over the UI
+                Base.XMLError = e.Message;
+                return null;
+            }
         }
 
         /// <summary>
@@ -663,7 +671,8 @@ namespace XUL
 
         public string GetXMLPositionString(System.Xml.XmlReader Reader)
         {
-            return "";
+            IXmlLineInfo LineInfo = (IXmlLineInfo)Reader;
+            return string.Format("at line {0}, position {1}", LineInfo.LineNumber, LineInfo.LinePosition);
         }
 
         /// <summary>
