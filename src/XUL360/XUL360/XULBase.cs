@@ -849,12 +849,18 @@ namespace XUL
 
         void KeyDown(Keys Key)
         {
-
+            CXULEventData EventData = new CXULEventData();
+            EventData.Data = (uint)Key;
+            EventData.On = true;
+            RootWidget.TriggerChildren(TriggerEventType.EventKey, EventData);
         }
 
         void KeyUp(Keys Key)
         {
-
+            CXULEventData EventData = new CXULEventData();
+            EventData.Data = (uint)Key;
+            EventData.On = false;
+            RootWidget.TriggerChildren(TriggerEventType.EventKey, EventData);
         }
 
         public float ScreenToXUL(float Val)
@@ -906,6 +912,18 @@ namespace XUL
 			
 			}
             LastMouseState = MouseState;
+
+            KeyboardState KeyboardState = Keyboard.GetState();
+            if (Game.IsActive)
+            {
+                foreach (Keys Key in KeyboardState.GetPressedKeys())
+                    if (LastKeyboardState.IsKeyUp(Key))
+                        KeyDown(Key);
+                foreach (Keys Key in LastKeyboardState.GetPressedKeys())
+                    if (KeyboardState.IsKeyUp(Key))
+                        KeyUp(Key);
+            }
+            LastKeyboardState = KeyboardState;
 
             foreach (XULWidget Widget in WidgetsToDelete)
                 Widget.Parent.RemoveChild(Widget);
@@ -985,6 +1003,7 @@ namespace XUL
         public float Scale;
         public ContentManager Content;
         public MouseState LastMouseState;
+        public KeyboardState LastKeyboardState;
 
         public string DefaultAppName = "";
 
