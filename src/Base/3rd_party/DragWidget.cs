@@ -40,6 +40,7 @@ namespace XUL
 
             if (DragWidgetName != "")
             {
+                Widget = Base.GetWidget(DragWidgetName);
                 if (Widget == null)
                 {
                     Widget = this;
@@ -120,6 +121,7 @@ namespace XUL
 
             if (DragWidgetName != "")
             {
+                Widget = Base.GetWidget(DragWidgetName);
                 if (Widget == null)
                 {
                     Widget = this;

@@ -120,7 +120,7 @@ namespace XUL
                 Vector2 SizeX = Vector2.Zero;
                 if (CenterX)
                 {
-                    SizeX = Renderer.Font.MeasureString(Label) * FontScale;
+                    SizeX = Font.MeasureString(Label) * FontScale;
                     Location.X = Renderer.Rectangle.X + Renderer.Rectangle.Width / 2 - (SizeX.X * 0.5f);
                 }
 
@@ -144,11 +144,11 @@ namespace XUL
                     Renderer.Rectangle = OldRect;
                 }
 
-                Renderer.SpriteBatch.DrawString(Renderer.Font, Label, Location, Color.Black, 0, Vector2.Zero, Renderer.Rectangle.Height / BaseFontHeight, SpriteEffects.None, 0);
+                Renderer.SpriteBatch.DrawString(Font, Label, Location, Color.Black, 0, Vector2.Zero, Renderer.Rectangle.Height / BaseFontHeight, SpriteEffects.None, 0);
                 Location.X += 1;
                 Location.Y -= 1;
 
-                Renderer.SpriteBatch.DrawString(Renderer.Font, Label, Location, Color, 0, Vector2.Zero, Renderer.Rectangle.Height / BaseFontHeight, SpriteEffects.None, 0);
+                Renderer.SpriteBatch.DrawString(Font, Label, Location, Color, 0, Vector2.Zero, Renderer.Rectangle.Height / BaseFontHeight, SpriteEffects.None, 0);
                 if (!ChildrenFirst)
                     DrawChildren(Renderer);
             }

@@ -78,12 +78,12 @@ namespace XUL
                 float WHRatio = (float)R.Rectangle.Width / (float)R.Rectangle.Height;
                 if (WHRatio > 3) 
                     Texture = Wide2;
-                if (WHRatio >= 1.5)
+                else if (WHRatio >= 1.5)
                     Texture = Wide1;
                 WHRatio = (float)R.Rectangle.Height / (float)R.Rectangle.Width;
                 if (WHRatio > 3)
                     Texture = Long2;
-                if (WHRatio > 3)
+                else if (WHRatio >= 1.5)
                     Texture = Long1;
         
              }
