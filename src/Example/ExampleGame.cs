@@ -77,7 +77,8 @@ namespace XUL.Example
 
         static void Main(string[] args)
         {
-            using (ExampleGame Game = new ExampleGame(args.Length > 0 ? args[0] : "Example.xml"))
+            string LayoutFile = args.Length > 0 ? args[0] : System.IO.Path.Combine(AppContext.BaseDirectory, "Example.xml");
+            using (ExampleGame Game = new ExampleGame(LayoutFile))
                 Game.Run();
         }
     }
