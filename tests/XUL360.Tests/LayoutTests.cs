@@ -182,9 +182,13 @@ namespace XUL.Tests
         [Fact]
         public void VariablesReadAsTextAndAsNumber()
         {
-            Host.Run("<widget><variable variable='clicks'/></widget>", Game =>
+            Host.Run(@"<widget><variable variable='clicks'/>
+  <variable variable='clicks' childrenfirst='true' x='100' y='50' width='200' height='100'><box/></variable>
+</widget>", Game =>
             {
                 XULBase Base = Game.XULBase;
+                // a child of a childrenfirst variable is drawn behind its text, wider than the text
+                Assert.Equal(Color.Black, Host.Pixel(Game, (int)Base.XULToScreen(100) - 2, (int)Base.XULToScreen(100)));
                 XULVariable Name = Base.GetStringVariable("name");
                 Assert.IsType<XULString>(Name);
                 Assert.Same(Name, Base.GetStringVariable("name"));

@@ -117,10 +117,9 @@ namespace XUL
 
                 float FontScale = Renderer.Rectangle.Height / BaseFontHeight;
 
-                Vector2 SizeX = Vector2.Zero;
+                Vector2 SizeX = Font.MeasureString(Label) * FontScale;
                 if (CenterX)
                 {
-                    SizeX = Font.MeasureString(Label) * FontScale;
                     Location.X = Renderer.Rectangle.X + Renderer.Rectangle.Width / 2 - (SizeX.X * 0.5f);
                 }
 
