@@ -895,7 +895,7 @@ namespace XUL
                     EventData.Position.X = this.ScreenToXUL(MouseState.X);
                     EventData.Position.Y = this.ScreenToXUL(MouseState.Y);
                     EventData.On = MouseState.LeftButton == ButtonState.Pressed;
-                    RootWidget.TriggerChildren(0, EventData); // LEFT_DOWN
+                    RootWidget.TriggerChildren(TriggerEventType.TriggerPress, EventData);
                 }
             }
 			
@@ -907,7 +907,7 @@ namespace XUL
                     EventData.Position.X = this.ScreenToXUL(MouseState.X);
                     EventData.Position.Y = this.ScreenToXUL(MouseState.Y);
                     EventData.On = MouseState.LeftButton == ButtonState.Pressed;
-                    RootWidget.TriggerChildren(1, EventData); // MOUSE_OVER
+                    RootWidget.TriggerChildren(TriggerEventType.TriggerHover, EventData);
                 }
 			
 			}

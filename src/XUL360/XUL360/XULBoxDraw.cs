@@ -109,7 +109,7 @@ namespace XUL
 
         public override bool Trigger(uint Event, CXULEventData EventData)
         {
-            if (Event != 0) // LEFT_DOWN
+            if (Event != TriggerEventType.TriggerPress)
                 return false;
             if (HitTest(EventData) == false)
                 return false;

@@ -129,7 +129,7 @@ namespace XUL
 		
 		public override bool Trigger(uint Event, CXULEventData EventData)
         {
-            if (Event == 1 || Event == 0)
+            if (Event == TriggerEventType.TriggerHover || Event == TriggerEventType.TriggerPress)
             {
                 if (HitTest(EventData))
                     Color = Color.White;
