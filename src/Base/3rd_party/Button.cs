@@ -15,7 +15,7 @@ namespace XUL
         {
             ButtonUp = new XULBoxSizeImage();
             XULBoxSizeImage DownImage = new XULBoxSizeImage();
-            DownImage.HaxUp = false;
+            DownImage.IsUp = false;
             ButtonDown = DownImage;
         }
 

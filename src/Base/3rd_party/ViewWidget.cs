@@ -69,9 +69,9 @@ namespace XUL
 
                 if (this.Base.ViewHandlers.ContainsKey(this.ViewName))
                 {
-                    XULView hander = this.Base.ViewHandlers[this.ViewName];
+                    XULView Handler = this.Base.ViewHandlers[this.ViewName];
                     
-                    hander(Renderer);
+                    Handler(Renderer);
                 }
 
 

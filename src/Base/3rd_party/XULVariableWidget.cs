@@ -117,10 +117,10 @@ namespace XUL
 
                 float FontScale = Renderer.Rectangle.Height / BaseFontHeight;
 
-                Vector2 SizeX = Font.MeasureString(Label) * FontScale;
+                Vector2 LabelSize = Font.MeasureString(Label) * FontScale;
                 if (CenterX)
                 {
-                    Location.X = Renderer.Rectangle.X + Renderer.Rectangle.Width / 2 - (SizeX.X * 0.5f);
+                    Location.X = Renderer.Rectangle.X + Renderer.Rectangle.Width / 2 - (LabelSize.X * 0.5f);
                 }
 
                 if (ChildrenFirst)
@@ -134,7 +134,7 @@ namespace XUL
                         if (Element.Visible)
                         {
                             float scale = 0.7f;
-                            Renderer.Rectangle = new Rectangle((int)Location.X - (int)(SizeX.X * scale * 0.5), (int)Location.Y, (int)((SizeX.X) * (1 + scale)), (int)SizeX.Y);
+                            Renderer.Rectangle = new Rectangle((int)Location.X - (int)(LabelSize.X * scale * 0.5), (int)Location.Y, (int)((LabelSize.X) * (1 + scale)), (int)LabelSize.Y);
                             Element.Draw(Renderer);
                         }
                     }

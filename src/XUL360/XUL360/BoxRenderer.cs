@@ -28,9 +28,9 @@ namespace XUL
             int height = 1;
             SingleColor = new Texture2D(GraphicsDevice, width, height, false, SurfaceFormat.Color);
                  
-            Color[] _tmp = new Color[width * height];
-            _tmp[0] = new Color(255, 255, 255, 255);
-            SingleColor.SetData(_tmp);
+            Color[] Pixels = new Color[width * height];
+            Pixels[0] = new Color(255, 255, 255, 255);
+            SingleColor.SetData(Pixels);
         }
 
         public void ClearScreen(Color Color)

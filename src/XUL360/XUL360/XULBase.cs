@@ -810,10 +810,10 @@ namespace XUL
 
         public void AppEvent(string AppName, int EventID, string Data)
         {
-            foreach (KeyValuePair<string, XULEvent> EventHander in EventHandlers)
+            foreach (KeyValuePair<string, XULEvent> Handler in EventHandlers)
             {
-                if( AppName == EventHander.Key )
-                    EventHander.Value.Invoke(EventID, Data);
+                if( AppName == Handler.Key )
+                    Handler.Value.Invoke(EventID, Data);
             }
         }
 

@@ -48,7 +48,7 @@ namespace XUL
         {
             try
             {
-                if (HaxUp)
+                if (IsUp)
                 {
                     Wide2 = Content.Load<Texture2D>("XUL//XWideUp256");
                     Wide1 = Content.Load<Texture2D>("XUL//WideUp128");
@@ -91,7 +91,7 @@ namespace XUL
                 R.SpriteBatch.Draw(Texture, R.Rectangle, Color.White);
         }
 
-        public bool HaxUp = true;
+        public bool IsUp = true;
 		
     }
 
