@@ -113,8 +113,7 @@ namespace XUL
             }
 
 
-            Microsoft.Xna.Framework.Vector2 Location;
-            Location = new Vector2();
+            Vector2 Location = new Vector2();
             Location.X = Renderer.Rectangle.X;
             Location.Y = Renderer.Rectangle.Y;
 

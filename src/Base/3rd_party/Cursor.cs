@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Input;
 
 namespace XUL
 {
-    public class Cursor : Microsoft.Xna.Framework.DrawableGameComponent
+    public class Cursor : DrawableGameComponent
     {
         public float MovementSpeed = 1f;
         public bool ShowCursor = true;
@@ -21,7 +21,7 @@ namespace XUL
         }
 
         public Vector2 ControllerPosition = new Vector2(200, 200);
-        public Color Color = new Color(255, 255, 255, 255);
+        public Color Color = Color.White;
         public Vector2 MovementScale = new Vector2(1, -1) * 5.6f * 60;
         private Texture2D CursorTexture;
         private bool UseControllerPosition;

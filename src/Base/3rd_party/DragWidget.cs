@@ -5,7 +5,6 @@ using System.Linq;
 
 namespace XUL
 {
-    // Classes
     public class XULDragWidget : XULWidget
     {
         protected bool IsDragging = false;

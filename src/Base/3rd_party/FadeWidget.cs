@@ -82,12 +82,10 @@ namespace XUL
                 HadFirstView = true;
             }
 
-            Microsoft.Xna.Framework.Rectangle Rectangle;
-
-            Rectangle = Renderer.Rectangle;
+            Rectangle Rectangle = Renderer.Rectangle;
 
             DrawChildren(Renderer);
-            TimeSpan TimeSince = System.DateTime.Now - StartedFade;
+            TimeSpan TimeSince = DateTime.Now - StartedFade;
             Transition = (float)TimeSince.TotalMilliseconds / (TotalFadeTime * 1000);
 
             if (Transition >= 1)

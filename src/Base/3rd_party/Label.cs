@@ -67,8 +67,7 @@ namespace XUL
             {
                 if (ChildrenFirst)
                     DrawChildren(Renderer);
-                Microsoft.Xna.Framework.Vector2 Location;
-                Location = new Vector2();
+                Vector2 Location = new Vector2();
                 float BaseFontHeight = this.Base.Renderer.FontHeight;
 
                 Location.X = Renderer.Rectangle.X;

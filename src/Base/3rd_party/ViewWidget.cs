@@ -4,7 +4,6 @@ using System;
 
 namespace XUL
 {
-    // Classes
     public class XULViewWidget : XULWidget
     {
         string ViewName = "default";

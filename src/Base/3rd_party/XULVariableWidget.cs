@@ -12,7 +12,7 @@ namespace XUL
         public bool ChildrenFirst = false;
         private SpriteFont Font;
 
-        public Microsoft.Xna.Framework.Color Color = Microsoft.Xna.Framework.Color.White;
+        public Color Color = Color.White;
 
         public XULVariableWidget()
         {
@@ -109,8 +109,7 @@ namespace XUL
                     Label = this.Base.Variable[this.VariableName].ToString();
                 }
 
-                Microsoft.Xna.Framework.Vector2 Location;
-                Location = new Vector2();
+                Vector2 Location = new Vector2();
 
                 Location.X = Renderer.Rectangle.X;
                 Location.Y = Renderer.Rectangle.Y;
@@ -125,7 +124,7 @@ namespace XUL
 
                 if (ChildrenFirst)
                 {
-                    Microsoft.Xna.Framework.Rectangle OldRect = Renderer.Rectangle;
+                    Rectangle OldRect = Renderer.Rectangle;
 
                     // view port position
                     Renderer.CurrentWindowPosition = Renderer.CurrentWindowPosition + (Position - Scroll);

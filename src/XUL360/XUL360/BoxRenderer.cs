@@ -29,7 +29,7 @@ namespace XUL
             SingleColor = new Texture2D(GraphicsDevice, width, height, false, SurfaceFormat.Color);
                  
             Color[] Pixels = new Color[width * height];
-            Pixels[0] = new Color(255, 255, 255, 255);
+            Pixels[0] = Color.White;
             SingleColor.SetData(Pixels);
         }
 

@@ -669,7 +669,7 @@ namespace XUL
             return RootWidget.LoadFromXML(FileName);
         }
 
-        public string GetXMLPositionString(System.Xml.XmlReader Reader)
+        public string GetXMLPositionString(XmlReader Reader)
         {
             IXmlLineInfo LineInfo = (IXmlLineInfo)Reader;
             return string.Format("at line {0}, position {1}", LineInfo.LineNumber, LineInfo.LinePosition);
